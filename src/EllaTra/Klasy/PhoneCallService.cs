@@ -1,0 +1,36 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Telephony;
+using AndroidX.Core.App;
+using EllaTra.BazaLokalna;
+
+
+namespace EllaTra.Klasy;
+
+[Service]
+public class PhoneCallService : Service
+{
+    public override void OnCreate()
+    {
+        base.OnCreate();
+    }
+    public override IBinder? OnBind(Intent? intent)
+    {
+        return null;
+    }
+    /// <summary>
+    /// Each start command registers a new detector with the TelephonyManager; Sticky asks Android
+    /// to restart the service after it is killed.
+    /// </summary>
+    public override StartCommandResult OnStartCommand(Intent? intent, StartCommandFlags flags, int startId)
+    {
+        base.OnStartCommand(intent, flags, startId);
+        var PhoneNumber = new PhoneCallDetector();
+        var telephonyManager = (TelephonyManager?)GetSystemService(TelephonyService);
+        telephonyManager?.Listen(PhoneNumber, PhoneStateListenerFlags.CallState);
+
+        return StartCommandResult.Sticky;
+        }
+}
