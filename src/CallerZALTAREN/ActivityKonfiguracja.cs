@@ -196,7 +196,8 @@ namespace CallerZALTAREN
                 return;
             }
             EllaTra.Klasy.Biezace.C.NazwaSerwera = NazwaSerweraTekst.Text;
-            if (!EllaTra.Klasy.Biezace.C.NazwaSerwera.Contains("http"))
+            // Only a REST address gets a scheme; in socket mode the field holds a literal IP.
+            if (Checkbox1.Checked && !EllaTra.Klasy.Biezace.C.NazwaSerwera.Contains("http"))
             {
                 EllaTra.Klasy.Biezace.C.NazwaSerwera = "http://" + EllaTra.Klasy.Biezace.C.NazwaSerwera;
             }

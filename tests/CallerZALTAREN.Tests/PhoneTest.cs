@@ -1,4 +1,7 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
 using Android.StandIn;
 using CallerZALTAREN;
 using EllaTra.BazaLokalna;
@@ -21,7 +24,7 @@ public abstract class PhoneTest
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("callerzaltaren-tests").FullName);
 
     protected readonly StringWriter Output = new();
-    protected readonly Phone Phone;
+    protected Phone Phone;
 
     protected PhoneTest()
     {
@@ -56,6 +59,24 @@ public abstract class PhoneTest
         Output.GetStringBuilder().Clear();
         Do(actions);
         return Output.ToString();
+    }
+
+    protected static int Port(TcpListener listener) => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+    /// <summary>
+    /// Answers one HTTP request on the listener and gives its request line.
+    /// </summary>
+    protected static async Task<string> ServeHttp(TcpListener listener, string status, string body)
+    {
+        using var client = await listener.AcceptTcpClientAsync();
+        var stream = client.GetStream();
+        var reader = new StreamReader(stream);
+        var request = await reader.ReadLineAsync() ?? string.Empty;
+        while (!string.IsNullOrEmpty(await reader.ReadLineAsync()))
+        {
+        }
+        await stream.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}"));
+        return request;
     }
 
     protected string LogView => Phone.Activities.OfType<MainActivity>().Single().Log.Text ?? string.Empty;

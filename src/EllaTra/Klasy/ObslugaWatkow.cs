@@ -71,12 +71,9 @@ public class ObslugaWatkow
                 // Unparsable port text falls back to 7800, e.g. "" connects to 7800.
                 Port = 7800;
             }
-            // An endpoint left from an earlier call is reused even if p_Nazwa differs; success and
-            // failure both reset it.
-            if (EndPoint == null)
-            {
-                EndPoint = new IPEndPoint(IPAddress.Parse(p_Nazwa), Port);
-            }
+            // The endpoint is built from the typed values every time; success and failure both
+            // reset it.
+            EndPoint = new IPEndPoint(IPAddress.Parse(p_Nazwa), Port);
             z_Socket = new Socket(EndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             z_Socket.SendTimeout = 3000;
             z_Socket.Connect(EndPoint);
