@@ -143,8 +143,6 @@ public class ObslugaWatkow
     /// </summary>
     public void Socket_ListenerAsync()
     {
-        UzupelnianiedanychSocket();
-
         while (!ZatrzymajWatki)
         {
             if (Biezace.ListaNumerow.Count > 0)
@@ -181,8 +179,8 @@ public class ObslugaWatkow
     }
 
     /// <summary>
-    /// Reads server and port from Biezace.C only in SOCKET mode; a mode change later is not picked
-    /// up here.
+    /// Reads server and port from Biezace.C only in SOCKET mode; each socket batch calls it, so
+    /// later saved settings are picked up.
     /// </summary>
     static void UzupelnianiedanychSocket()
     {
@@ -252,28 +250,23 @@ public class ObslugaWatkow
     /// </summary>
     public bool DzialanieNaSockecie()
     {
-        if (EndPoint == null)
+        try
         {
-            try
+            // Server and port are read for every batch, so the settings saved last are used.
+            UzupelnianiedanychSocket();
+            // IPAddress.Parse needs a literal IP; a host name throws and lands in the catch.
+            EndPoint = new IPEndPoint(IPAddress.Parse(IpString), Port);
+        }
+        catch (Exception)
+        {
+            DopiszLog?.Invoke($"Błąd przy tworzeniu IPEndPoint. Upewnij się, czy konfiguracja jest prawidłowa.", EventArgs.Empty);
+            lock (Biezace.ListaNumerow)
             {
-                if (IpString == string.Empty || Port <= 0)
-                {
-                    UzupelnianiedanychSocket();
-                }
-                // IPAddress.Parse needs a literal IP; a host name throws and lands in the catch.
-                EndPoint = new IPEndPoint(IPAddress.Parse(IpString), Port);
+                Biezace.ListaNumerow.Clear();
             }
-            catch (Exception)
-            {
-                DopiszLog?.Invoke($"Błąd przy tworzeniu IPEndPoint. Upewnij się, czy konfiguracja jest prawidłowa.", EventArgs.Empty);
-                lock (Biezace.ListaNumerow)
-                {
-                    Biezace.ListaNumerow.Clear();
-                }
-                EndPoint = null;
-                Thread.Sleep(3000);
-                return true;
-            }
+            EndPoint = null;
+            Thread.Sleep(3000);
+            return true;
         }
         try
         {
