@@ -55,9 +55,7 @@ namespace Android.Graphics
 {
     public readonly struct Color
     {
-        public readonly uint Argb;
-        public Color(uint argb) { Argb = argb; }
-        public static Color DarkGray => new(0xFF444444);
+        public static Color DarkGray => default;
     }
 }
 

@@ -34,13 +34,13 @@ public class SendingTests : PhoneTest
     }
 
     [Fact]
-    public void RestModeSendsTheCallAsAGet()
+    public async Task RestModeSendsTheCallAsAGet()
     {
         var crm = new TcpListener(IPAddress.Loopback, 0);
         crm.Start();
         StartGranted();
         Do("tap Checkbox1", $"type NazwaSerweraText 127.0.0.1:{Port(crm)}", "tap PrzyciskZapisz", "call offhook 600100200");
-        Assert.StartsWith("GET /zaltaren?Outgoing:%20600100200 ", ServeHttp(crm, "200 OK", "accepted").Result);
+        Assert.StartsWith("GET /zaltaren?Outgoing:%20600100200 ", await ServeHttp(crm, "200 OK", "accepted"));
         WaitForLog("Przesłano : Outgoing: 600100200\naccepted");
         crm.Stop();
     }

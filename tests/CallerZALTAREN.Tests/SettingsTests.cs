@@ -46,7 +46,7 @@ public class SettingsTests : PhoneTest
     }
 
     [Fact]
-    public void TestButtonTriesTheTypedAddress()
+    public async Task TestButtonTriesTheTypedAddress()
     {
         StartGranted();
         var socket = new TcpListener(IPAddress.Loopback, 0);
@@ -61,7 +61,7 @@ public class SettingsTests : PhoneTest
         var probe = ServeHttp(rest, "200 OK", "ok");
         Do("tap Checkbox1", $"type NazwaSerweraText 127.0.0.1:{Port(rest)}");
         Assert.Contains("snackbar: Posiada połączenie.", Printed("tap PrzyciskTest"));
-        Assert.StartsWith("GET /?999999999 ", probe.Result);
+        Assert.StartsWith("GET /?999999999 ", await probe);
         _ = ServeHttp(rest, "500 Internal Server Error", "down");
         Assert.Contains("Kod błędu: Internal Server Error down.", Printed("tap PrzyciskTest"));
         rest.Stop();
