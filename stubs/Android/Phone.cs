@@ -111,8 +111,8 @@ namespace Android.StandIn
             {
                 case "":
                     break;
-                case "wait":
-                    Thread.Sleep(TimeSpan.FromSeconds(double.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture)));
+                case "wait" when double.TryParse(Arg(1), System.Globalization.CultureInfo.InvariantCulture, out var seconds):
+                    Thread.Sleep(TimeSpan.FromSeconds(seconds));
                     break;
                 case "network":
                     CrossConnectivity.Current.IsConnected = Arg(1) == "on";
@@ -170,10 +170,10 @@ namespace Android.StandIn
                     Granted = verb == "allow";
                     top.OnRequestPermissionsResult(1, new[] { "android.permission.READ_PHONE_STATE" }, new[] { Granted ? Permission.Granted : Permission.Denied });
                     break;
-                case "call":
+                case "call" when Enum.TryParse<CallState>(arg, true, out var state):
                     foreach (var listener in Listeners.ToList())
                     {
-                        listener.OnCallStateChanged(Enum.Parse<CallState>(arg, true), text);
+                        listener.OnCallStateChanged(state, text);
                     }
                     break;
                 case "notification" when notification?.ContentIntent != null:
