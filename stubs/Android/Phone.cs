@@ -314,11 +314,10 @@ namespace Android.StandIn
             Print($"notification: {shown.Title} {shown.Text}");
         }
 
-        internal static string Manifest(string attribute)
-        {
-            var manifest = XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml"));
-            return (string?)manifest.Attribute(attribute) ?? (string)manifest.Attribute(android + attribute)!;
-        }
+        static readonly Lazy<XElement> manifest = new(() => XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml")));
+
+        internal static string Manifest(string attribute) =>
+            (string?)manifest.Value.Attribute(attribute) ?? (string)manifest.Value.Attribute(android + attribute)!;
 
         static Type ResourceClass(string kind) =>
             typeof(Phone).Assembly.GetTypes().First(t => t.Name == "Resource" && t.Namespace != "Android").GetNestedType(kind)!;
