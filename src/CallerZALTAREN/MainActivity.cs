@@ -63,6 +63,12 @@ namespace CallerZALTAREN
             Intent NotificationBarIntent = new Intent(this, typeof(EllaTra.Klasy.NotificationService));
             StartService(NotificationBarIntent);
         }        
+
+        protected override void OnDestroy()
+        {
+            ObslugaWatkow.DopiszLog -= ObslugaWatkow_DopiszLog;
+            base.OnDestroy();
+        }
         
 
         public async void PermissionASK()

@@ -157,7 +157,10 @@ namespace Android.App
             Menu = OnCreateOptionsMenu(menu) ? menu : null;
         }
 
+        internal void Destroy() => OnDestroy();
+
         protected virtual void OnCreate(Bundle? savedInstanceState) { }
+        protected virtual void OnDestroy() { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => false;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
@@ -214,6 +217,7 @@ namespace Android.App
     {
         public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent? intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+        public virtual void OnDestroy() { }
         public abstract IBinder? OnBind(Intent? intent);
         public void StartForeground(int id, Notification notification) => Phone.ShowNotification(notification);
     }
@@ -256,7 +260,7 @@ namespace Android.Telephony
     public enum CallState { Idle = 0, Ringing = 1, Offhook = 2 }
 
     [Flags]
-    public enum PhoneStateListenerFlags { CallState = 32 }
+    public enum PhoneStateListenerFlags { None = 0, CallState = 32 }
 
     public class PhoneStateListener
     {
@@ -267,7 +271,14 @@ namespace Android.Telephony
     {
         readonly Phone phone;
         internal TelephonyManager(Phone phone) { this.phone = phone; }
-        public void Listen(PhoneStateListener listener, PhoneStateListenerFlags events) => phone.Listeners.Add(listener);
+        public void Listen(PhoneStateListener? listener, PhoneStateListenerFlags events)
+        {
+            phone.Listeners.Remove(listener!);
+            if (events != PhoneStateListenerFlags.None)
+            {
+                phone.Listeners.Add(listener!);
+            }
+        }
     }
 }
 

@@ -284,6 +284,7 @@ namespace Android.StandIn
             {
                 dialogs.RemoveAll(d => d.Owner == activity);
                 Print("activity finished: " + activity.GetType().Name);
+                activity.Destroy();
             }
         }
 

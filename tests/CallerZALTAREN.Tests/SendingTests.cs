@@ -30,6 +30,9 @@ public class SendingTests : PhoneTest
         Assert.Equal("Incoming: 600100200", Received(crm));
         WaitForLog("Przesłano : Incoming: 600100200");
         Assert.Contains("Do wysłania : Incoming: 600100200", LogView);
+
+        Do("back", "launch", "call offhook 600100200");
+        Assert.Equal("Answered: 600100200", Received(crm));
         crm.Stop();
     }
 

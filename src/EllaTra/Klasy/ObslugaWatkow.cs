@@ -59,11 +59,13 @@ public class ObslugaWatkow
     public static event EventHandler DopiszLog;
 
     /// <summary>
-    /// Connects and disconnects once to test reachability; it shares z_Socket and EndPoint with the
-    /// sender thread.
+    /// Connects and disconnects once to test reachability, with its own socket and endpoint, so the
+    /// sender thread's are left alone.
     /// </summary>
     public static string SprawdzPolaczenieSocket(string p_Nazwa, string p_Port)
     {
+        IPEndPoint? EndPoint = null;
+        Socket? z_Socket = null;
         try
         {
             if (!int.TryParse(p_Port, out int Port))
@@ -71,8 +73,7 @@ public class ObslugaWatkow
                 // Unparsable port text falls back to 7800, e.g. "" connects to 7800.
                 Port = 7800;
             }
-            // The endpoint is built from the typed values every time; success and failure both
-            // reset it.
+            // The endpoint is built from the typed values every time.
             EndPoint = new IPEndPoint(IPAddress.Parse(p_Nazwa), Port);
             z_Socket = new Socket(EndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             z_Socket.SendTimeout = 3000;
@@ -147,11 +148,13 @@ public class ObslugaWatkow
         {
             if (Biezace.ListaNumerow.Count > 0)
             {
-                // Iterated without the lock, so the listener adding a number here can make this
-                // throw.
-                foreach (string item in Biezace.ListaNumerow)
+                // Iterated under the lock, so the listener and a REST task wait until it is logged.
+                lock (Biezace.ListaNumerow)
                 {
-                    DopiszLog?.Invoke($"Do wysłania : " + item, EventArgs.Empty);
+                    foreach (string item in Biezace.ListaNumerow)
+                    {
+                        DopiszLog?.Invoke($"Do wysłania : " + item, EventArgs.Empty);
+                    }
                 }
 
                 if (Biezace.C.TrybWysylki == EnumTrybWysylki.SOCKET)

@@ -12,6 +12,7 @@ namespace EllaTra.Klasy;
 [Service]
 public class PhoneCallService : Service
 {
+    PhoneCallDetector? PhoneNumber;
     public override void OnCreate()
     {
         base.OnCreate();
@@ -21,16 +22,24 @@ public class PhoneCallService : Service
         return null;
     }
     /// <summary>
-    /// Each start command registers a new detector with the TelephonyManager; Sticky asks Android
-    /// to restart the service after it is killed.
+    /// The first start command registers the detector with the TelephonyManager, and later ones
+    /// keep it; Sticky asks Android to restart the service after it is killed.
     /// </summary>
     public override StartCommandResult OnStartCommand(Intent? intent, StartCommandFlags flags, int startId)
     {
         base.OnStartCommand(intent, flags, startId);
-        var PhoneNumber = new PhoneCallDetector();
-        var telephonyManager = (TelephonyManager?)GetSystemService(TelephonyService);
-        telephonyManager?.Listen(PhoneNumber, PhoneStateListenerFlags.CallState);
+        if (PhoneNumber == null)
+        {
+            PhoneNumber = new PhoneCallDetector();
+            var telephonyManager = (TelephonyManager?)GetSystemService(TelephonyService);
+            telephonyManager?.Listen(PhoneNumber, PhoneStateListenerFlags.CallState);
+        }
 
         return StartCommandResult.Sticky;
         }
+    public override void OnDestroy()
+    {
+        ((TelephonyManager?)GetSystemService(TelephonyService))?.Listen(PhoneNumber, PhoneStateListenerFlags.None);
+        base.OnDestroy();
+    }
 }
