@@ -12,7 +12,7 @@ namespace EllaTra.Klasy;
 [Service]
 public class PhoneCallService : Service
 {
-    PhoneCallDetector? PhoneNumber;
+    PhoneCallDetector? CallDetector;
     public override void OnCreate()
     {
         base.OnCreate();
@@ -28,18 +28,18 @@ public class PhoneCallService : Service
     public override StartCommandResult OnStartCommand(Intent? intent, StartCommandFlags flags, int startId)
     {
         base.OnStartCommand(intent, flags, startId);
-        if (PhoneNumber == null)
+        if (CallDetector == null)
         {
-            PhoneNumber = new PhoneCallDetector();
+            CallDetector = new PhoneCallDetector();
             var telephonyManager = (TelephonyManager?)GetSystemService(TelephonyService);
-            telephonyManager?.Listen(PhoneNumber, PhoneStateListenerFlags.CallState);
+            telephonyManager?.Listen(CallDetector, PhoneStateListenerFlags.CallState);
         }
 
         return StartCommandResult.Sticky;
-        }
+    }
     public override void OnDestroy()
     {
-        ((TelephonyManager?)GetSystemService(TelephonyService))?.Listen(PhoneNumber, PhoneStateListenerFlags.None);
+        ((TelephonyManager?)GetSystemService(TelephonyService))?.Listen(CallDetector, PhoneStateListenerFlags.None);
         base.OnDestroy();
     }
 }
