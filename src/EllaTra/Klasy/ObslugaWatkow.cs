@@ -36,7 +36,7 @@ public class ObslugaWatkow
                 ObslugaWatkowObiekt = new ObslugaWatkow();
                 try
                 {
-                    ObslugaWatkowObiekt.Socket_Listener = new Thread(new ThreadStart(ObslugaWatkowObiekt.Socket_ListenerAsync))
+                    ObslugaWatkowObiekt.Socket_Listener = new Thread(ObslugaWatkowObiekt.PetlaWysylania)
                     {
                         Name = "SocketListener",
                         IsBackground = true,
@@ -142,7 +142,7 @@ public class ObslugaWatkow
     /// Polls every 5 s when the queue is empty and every 1 s after a REST pass; ZatrzymajWatki ends
     /// the loop.
     /// </summary>
-    public void Socket_ListenerAsync()
+    public void PetlaWysylania()
     {
         while (!ZatrzymajWatki)
         {
@@ -185,7 +185,7 @@ public class ObslugaWatkow
     /// Reads server and port from Biezace.C only in SOCKET mode; each socket batch calls it, so
     /// later saved settings are picked up.
     /// </summary>
-    static void UzupelnianiedanychSocket()
+    static void UzupelnianieDanychSocket()
     {
         if (Biezace.C.TrybWysylki == EnumTrybWysylki.SOCKET)
         {
@@ -256,7 +256,7 @@ public class ObslugaWatkow
         try
         {
             // Server and port are read for every batch, so the settings saved last are used.
-            UzupelnianiedanychSocket();
+            UzupelnianieDanychSocket();
             // IPAddress.Parse needs a literal IP; a host name throws and lands in the catch.
             EndPoint = new IPEndPoint(IPAddress.Parse(IpString), Port);
         }
