@@ -40,7 +40,7 @@ namespace Android.OS
 
     public interface IBinder { }
 
-    public enum BuildVersionCodes { UpsideDownCake = 34 }
+    public enum BuildVersionCodes { O = 26, UpsideDownCake = 34 }
 
     public static class Build
     {

@@ -19,7 +19,7 @@ public class NotificationService : Service
     /// </summary>
     void CreateNotificationChannel()
     {
-        if ((int)Build.VERSION.SdkInt < 26)
+        if (Build.VERSION.SdkInt < BuildVersionCodes.O)
         {
             return;
         }
