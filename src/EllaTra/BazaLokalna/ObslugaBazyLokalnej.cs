@@ -47,8 +47,7 @@ public class ObslugaBazyLokalnej
     {
         var col = BazaLokalnaNaUrzadzeniu.GetCollection<Config>(KolekcjaKonfiguracji, BsonAutoId.ObjectId);
 
-        var warunek = col.FindAll();
-        var zapytanie = warunek.FirstOrDefault();
+        var zapytanie = col.FindAll().FirstOrDefault();
 
         if (zapytanie == null)
         {

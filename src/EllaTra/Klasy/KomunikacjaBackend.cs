@@ -155,9 +155,7 @@ public class KomunikacjaBackend
         requestHttpWebRequest.Accept = "application/json text/json text/x-json text/javascript application/xml text/xml text/html";
         requestHttpWebRequest.UserAgent = "EllaTra";
 
-        var odpowiedzSerwera = await requestHttpWebRequest.GetResponseAsync();
-
-        return (HttpWebResponse)odpowiedzSerwera;
+        return (HttpWebResponse)await requestHttpWebRequest.GetResponseAsync();
     }
 
     /// <summary>
