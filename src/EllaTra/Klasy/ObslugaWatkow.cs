@@ -81,8 +81,6 @@ public class ObslugaWatkow
             if (z_Socket.Connected)
             {
                 z_Socket.Close();
-                EndPoint = null;
-                z_Socket = null;
                 return "Posiada połączenie.";
             }
             else
@@ -95,9 +93,7 @@ public class ObslugaWatkow
             if (z_Socket != null)
             {
                 z_Socket.Close();
-                z_Socket = null;
             }
-            EndPoint = null;
             return "Błąd połączenia.";
         }
     }
