@@ -64,7 +64,6 @@ public class ObslugaWatkow
     /// </summary>
     public static string SprawdzPolaczenieSocket(string p_Nazwa, string p_Port)
     {
-        IPEndPoint? EndPoint = null;
         Socket? z_Socket = null;
         try
         {
@@ -74,7 +73,7 @@ public class ObslugaWatkow
                 Port = 7800;
             }
             // The endpoint is built from the typed values every time.
-            EndPoint = new IPEndPoint(IPAddress.Parse(p_Nazwa), Port);
+            IPEndPoint EndPoint = new IPEndPoint(IPAddress.Parse(p_Nazwa), Port);
             z_Socket = new Socket(EndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             z_Socket.SendTimeout = 3000;
             z_Socket.Connect(EndPoint);
